@@ -161,9 +161,8 @@ public class AICarController : MonoBehaviour
 					// 10 nodes), so crossing the line early or backwards does not add a lap.
 					if (currentWaypoint > pathNodeArray.childCount - 10)
 					{
-						// Race time subtracts the stored start time, a 3 second countdown and the
-						// session start time from time since level load.
-						stats.timeTaken = Time.timeSinceLevelLoad - PlayerPrefs.GetFloat("startTime", 0) - 3.0f - stats.startTime;
+						// Race time counts from stats.startTime, the moment the cars were released.
+						stats.timeTaken = Time.timeSinceLevelLoad - stats.startTime;
 						stats.gameState = 3;
 						Singleton<GameManager>.Instance.screenView.Transition("LevelCompleted");
 						lap++;

@@ -20,6 +20,13 @@ public class GameManager : Singleton<GameManager
     public GoogleAnalyticsV3 googleAnalytics;
     public Communicator stats;
     public RCCMobileButtons buttons;
+
+    public enum GameStates
+    {
+        Starting,
+        Finished = 3
+    }
+
     void Start()
     {
         DontDestroyOnLoad(this.gameObject);

@@ -98,6 +98,11 @@ public class GamePlay : BaseUI
 		handbrakeUI.SetActive(false);
 		boostUI.SetActive(false);
 		steerUI.SetActive(false);
+		// Back from Pause while the race runs, the chosen scheme's buttons show again.
+		if (isEngineOn && Singleton<GameManager>.Instance.stats.gameState != (int)GameManager.GameStates.Finished)
+		{
+			ChangeControlsUI();
+		}
 		allCars = FindObjectsOfType<RCCCarControllerV2>();
 
 		if (carSpwaner == null)
@@ -405,8 +410,8 @@ public class GamePlay : BaseUI
 		if (isEngineOn)
 		{
 			laps.text = "LAPS : " + Singleton<GameManager>.Instance.stats.currentLap + "/" + Singleton<GameManager>.Instance.stats.totalLaps;
-			timeRunning.text = "Time : " + ((int)((Time.timeSinceLevelLoad - startTime - 10 - Singleton<GameManager>.Instance.stats.startTime) / 60)).ToString().PadLeft(2, '0') +
-		  ":" + ((int)((Time.timeSinceLevelLoad - startTime - 10 - Singleton<GameManager>.Instance.stats.startTime) % 60)).ToString().PadLeft(2, '0') + ":" + ((int)(Time.timeSinceLevelLoad % (int)Time.timeSinceLevelLoad * 100)).ToString().PadLeft(2, '0');
+			timeRunning.text = "Time : " + ((int)((Time.timeSinceLevelLoad - Singleton<GameManager>.Instance.stats.startTime) / 60)).ToString().PadLeft(2, '0') +
+		  ":" + ((int)((Time.timeSinceLevelLoad - Singleton<GameManager>.Instance.stats.startTime) % 60)).ToString().PadLeft(2, '0') + ":" + ((int)(Time.timeSinceLevelLoad % (int)Time.timeSinceLevelLoad * 100)).ToString().PadLeft(2, '0');
 			position.text = "Position :: "+gameObject.GetComponent<PositionManager>().GetPlayerPositionNow();
 		}
 		// Starts the race once, 10 seconds after StartLevel. positionWritten keeps it from
