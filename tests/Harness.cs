@@ -32,7 +32,7 @@ public abstract class Harness : IDisposable
 		Console.SetOut(oldOut);
 		Console.SetError(oldError);
 		if (listener != null) listener.Close();
-		Directory.Delete(data, true);
+		if (Directory.Exists(data)) Directory.Delete(data, true);
 	}
 
 	protected static Communicator Stats { get { return Communicator.GetInstance(); } }

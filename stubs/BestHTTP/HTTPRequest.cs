@@ -48,14 +48,19 @@ namespace BestHTTP
 			SynchronizationContext mainThread = SynchronizationContext.Current;
 			State = HTTPRequestStates.Processing;
 			EngineHost.BeginIO();
-			Task.Run(() => Fetch()).ContinueWith(t => mainThread.Post(_ =>
+			Task.Run(() => Fetch()).ContinueWith(t =>
 			{
 				EngineHost.EndIO();
-				if (State == HTTPRequestStates.Aborted) return;
-				State = t.Result.Item1;
-				if (Callback != null) Callback(this, t.Result.Item2);
-			}, null));
+				mainThread.Post(_ => Finish(t.Result.Item1, t.Result.Item2), null);
+			});
 			return this;
+		}
+
+		void Finish(HTTPRequestStates state, HTTPResponse response)
+		{
+			if (State == HTTPRequestStates.Aborted) return;
+			State = state;
+			if (Callback != null) Callback(this, response);
 		}
 
 		async Task<(HTTPRequestStates, HTTPResponse)> Fetch()

@@ -104,7 +104,9 @@ public class RCCCarControllerV2 : MonoBehaviour
 
 		float steer = driving ? steerInput : 0f;
 		float yaw = steer * steerRate * dt * Mathf.Clamp01(Mathf.Abs(v) / 5f) * Mathf.Sign(v);
-		transform.rotation = Quaternion.AngleAxis(yaw, Vector3.up) * transform.rotation;
+		Vector3 heading = transform.forward;
+		heading.y = 0f;
+		transform.rotation = Quaternion.AngleAxis(yaw, Vector3.up) * Quaternion.LookRotation(heading, Vector3.up);
 		rigid.velocity = transform.forward * v;
 		engineRPM = engineRunning ? Mathf.Lerp(minEngineRPM, maxEngineRPM, Mathf.Abs(v) / top) : 0f;
 	}

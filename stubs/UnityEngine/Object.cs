@@ -23,8 +23,6 @@ namespace UnityEngine
 
 		public virtual string name { get { return objectName; } set { objectName = value; } }
 
-		public int GetInstanceID() { return id; }
-
 		// A destroyed object equals null, as in Unity.
 		public static bool operator ==(Object a, Object b)
 		{
@@ -43,8 +41,6 @@ namespace UnityEngine
 		public override int GetHashCode() { return id; }
 
 		public override string ToString() { return name + " (" + GetType().Name + ")"; }
-
-		public static Object Instantiate(Object original) { return Instantiate(original, null); }
 
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
 		{
@@ -110,8 +106,6 @@ namespace UnityEngine
 		}
 
 		internal void SetActiveSilently(bool value) { active = value; }
-
-		public bool CompareTag(string t) { return tag == t; }
 
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
@@ -180,7 +174,6 @@ namespace UnityEngine
 		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 		public T GetComponentInChildren<T>() { return gameObject.GetComponentInChildren<T>(); }
 		public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
-		public bool CompareTag(string t) { return gameObject.tag == t; }
 
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
 		{
@@ -202,8 +195,6 @@ namespace UnityEngine
 				if (value) EngineHost.Activate(this); else EngineHost.Deactivate(this);
 			}
 		}
-
-		public bool isActiveAndEnabled { get { return isEnabled && gameObject.activeInHierarchy; } }
 	}
 
 	public class Coroutine
@@ -220,11 +211,9 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(IEnumerator routine) { return EngineHost.StartCoroutine(this, routine); }
 
 		public void Invoke(string methodName, float time) { EngineHost.Invoke(this, methodName, time); }
-
-		public static void print(object message) { Debug.Log(message); }
 	}
 
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal readonly List<Transform> children = new List<Transform>();
 		Transform parentTransform;
@@ -235,7 +224,6 @@ namespace UnityEngine
 		public Transform parent { get { return parentTransform; } set { SetParent(value); } }
 		public int childCount { get { return children.Count; } }
 		public Transform GetChild(int index) { return children[index]; }
-		public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
 		public void SetParent(Transform newParent, bool worldPositionStays = true)
 		{
@@ -272,9 +260,5 @@ namespace UnityEngine
 		}
 
 		public Vector3 InverseTransformPoint(Vector3 point) { return Quaternion.Inverse(rotation) * (point - position); }
-
-		public Vector3 TransformPoint(Vector3 point) { return position + rotation * point; }
-
-		public Transform Find(string childName) { return children.FirstOrDefault(c => c.name == childName); }
 	}
 }
