@@ -365,14 +365,19 @@ public class Game
 		Describe(screens.transform.GetChild(screens.currentScreen), text);
 		if (promo.activeSelf)
 		{
-			Sprite icon = promo.GetComponent<Image>().sprite;
-			text.Append("  -- promo [picture " + (icon == null ? "none" : icon.name) + "] --\n");
+			text.Append("  -- promo [picture " + Picture(promo.GetComponent<Image>()) + "] --\n");
 			Describe(promo.transform, text);
 		}
 		RCCCarCamera camera = UnityEngine.Object.FindObjectOfType<RCCCarCamera>();
 		if (ScreenName == "GamePlay" && camera != null) text.Append("  camera distance: " + camera.distance + "\n");
 		text.Append("  buttons: " + string.Join(", ", ButtonsShown()) + "\n");
 		return text.ToString();
+	}
+
+	static string Picture(Image image)
+	{
+		Sprite s = image.sprite;
+		return s == null ? "none" : (s.name + " " + s.texture.width + "x" + s.texture.height).Trim();
 	}
 
 	static void Describe(Transform node, StringBuilder text)
@@ -385,7 +390,7 @@ public class Game
 			Image image = child.GetComponent<Image>();
 			Slider slider = child.GetComponent<Slider>();
 			if (label != null) text.Append("  " + child.name + ": " + label.text.Replace("\n", " ") + "\n");
-			else if (image != null) text.Append("  " + child.name + " [picture " + (image.sprite == null ? "none" : image.sprite.name) + "]\n");
+			else if (image != null) text.Append("  " + child.name + " [picture " + Picture(image) + "]\n");
 			else if (slider != null) text.Append("  " + child.name + ": " + slider.value.ToString(CultureInfo.InvariantCulture) + "\n");
 			else if (child.transform.childCount == 0) text.Append("  [" + child.name + "]\n");
 			Describe(child.transform, text);
