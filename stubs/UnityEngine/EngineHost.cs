@@ -209,7 +209,7 @@ namespace UnityEngine
 		{
 			GameObject copy = new GameObject(parent == null ? source.name + "(Clone)" : source.name);
 			copy.tag = source.tag;
-			copy.SetActiveSilently(source.activeSelf);
+			copy.SetActive(source.activeSelf);
 			copy.transform.SetParent(parent, false);
 			copy.transform.localPosition = source.transform.localPosition;
 			copy.transform.localRotation = source.transform.localRotation;

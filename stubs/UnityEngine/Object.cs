@@ -105,8 +105,6 @@ namespace UnityEngine
 			if (was != activeInHierarchy) EngineHost.ActivationChanged(this, !was);
 		}
 
-		internal void SetActiveSilently(bool value) { active = value; }
-
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 
 		public Component AddComponent(Type type)

@@ -62,7 +62,7 @@ namespace UnityEngine
 
 	public static class Physics
 	{
-		internal static readonly Dictionary<(int, int), (Collider a, Collider b)> contacts = new Dictionary<(int, int), (Collider, Collider)>();
+		internal static readonly Dictionary<(int, int), (Collider a, Collider b, Vector3 point)> contacts = new Dictionary<(int, int), (Collider, Collider, Vector3)>();
 
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance = Mathf.Infinity)
 		{
@@ -104,7 +104,7 @@ namespace UnityEngine
 			}
 
 			Collider[] colliders = EngineHost.FindAll(typeof(Collider)).Cast<Collider>().ToArray();
-			var touching = new Dictionary<(int, int), (Collider a, Collider b)>();
+			var touching = new Dictionary<(int, int), (Collider a, Collider b, Vector3 point)>();
 			for (int i = 0; i < colliders.Length; i++)
 				for (int j = i + 1; j < colliders.Length; j++)
 				{
@@ -113,13 +113,13 @@ namespace UnityEngine
 					if ((ra == null && rb == null) || (ra != null && ra == rb)) continue;
 					bool trigger = a.isTrigger || b.isTrigger;
 					if (!trigger && (ra == null || ra.isKinematic) && (rb == null || rb.isKinematic)) continue;
-					if (Overlap(a, b, out _)) touching[(a.id, b.id)] = (a, b);
+					if (Overlap(a, b, out Vector3 point)) touching[(a.id, b.id)] = (a, b, point);
 				}
 
 			foreach (var pair in touching.Where(p => !contacts.ContainsKey(p.Key)).ToArray())
-				Send(pair.Value.a, pair.Value.b, "Enter");
+				Send(pair.Value, "Enter");
 			foreach (var pair in contacts.Where(p => !touching.ContainsKey(p.Key)).ToArray())
-				if (pair.Value.a != null && pair.Value.b != null) Send(pair.Value.a, pair.Value.b, "Exit");
+				if (pair.Value.a != null && pair.Value.b != null) Send(pair.Value, "Exit");
 			contacts.Clear();
 			foreach (var pair in touching) contacts[pair.Key] = pair.Value;
 		}
@@ -134,17 +134,18 @@ namespace UnityEngine
 			return lo.x < hi.x && lo.y < hi.y && lo.z < hi.z;
 		}
 
-		static void Send(Collider a, Collider b, string phase)
+		// Exit messages carry the last point of contact.
+		static void Send((Collider a, Collider b, Vector3 point) pair, string phase)
 		{
+			Collider a = pair.a, b = pair.b;
 			if (a.isTrigger || b.isTrigger)
 			{
 				Receiver(a).SendMessage("OnTrigger" + phase, b, SendMessageOptions.DontRequireReceiver);
 				Receiver(b).SendMessage("OnTrigger" + phase, a, SendMessageOptions.DontRequireReceiver);
 				return;
 			}
-			Overlap(a, b, out Vector3 point);
-			Receiver(a).SendMessage("OnCollision" + phase, Contact(a, b, point), SendMessageOptions.DontRequireReceiver);
-			Receiver(b).SendMessage("OnCollision" + phase, Contact(b, a, point), SendMessageOptions.DontRequireReceiver);
+			Receiver(a).SendMessage("OnCollision" + phase, Contact(a, b, pair.point), SendMessageOptions.DontRequireReceiver);
+			Receiver(b).SendMessage("OnCollision" + phase, Contact(b, a, pair.point), SendMessageOptions.DontRequireReceiver);
 		}
 
 		static Collision Contact(Collider self, Collider other, Vector3 point)
