@@ -229,8 +229,10 @@ public class Game
 		line.size = new Vector3(24, 4, 1);
 		Collider fence = Make("Fence" + k, null, typeof(Collider)).GetComponent<Collider>();
 		fence.tag = "Fence";
-		fence.transform.position = OnCircle(k, 90f, 9f) + Vector3.up;
-		fence.size = new Vector3(20, 2, 1);
+		// A straight fence along the outside of the road past the grid: a truck steered off to the
+		// right from the grid (drive 2 right) runs into it.
+		fence.transform.position = Center(k) + new Vector3(Radius(k) + 6f, 0f, 15f);
+		fence.size = new Vector3(1, 4, 30);
 	}
 
 	static GameObject BuildCar(int number, Transform holder)
@@ -324,18 +326,19 @@ public class Game
 		EngineHost.Run(seconds, () => Hold(false, false));
 	}
 
-	/// <summary>Holds the gas, and the boost when asked, steering toward the node the car aims at.</summary>
-	public void Drive(float seconds, bool boost)
+	/// <summary>Holds the gas, and the boost when asked, steering toward the node the car aims at, or
+	/// full to one side when side is -1 (left) or 1 (right).</summary>
+	public void Drive(float seconds, bool boost, int side = 0)
 	{
-		EngineHost.Run(seconds, () => Hold(true, boost));
+		EngineHost.Run(seconds, () => Hold(true, boost, side));
 		Hold(false, false);
 	}
 
-	void Hold(bool gas, bool boost)
+	void Hold(bool gas, bool boost, int side = 0)
 	{
 		AICarController car = PlayerCar;
-		float steer = 0f;
-		if (gas && car != null && car.waypoints.Count > 0)
+		float steer = side;
+		if (gas && side == 0 && car != null && car.waypoints.Count > 0)
 		{
 			Vector3 target = car.transform.InverseTransformPoint(car.waypoints[car.currentWaypoint]);
 			steer = Mathf.Clamp(Mathf.Atan2(target.x, target.z) * Mathf.Rad2Deg / 25f, -1f, 1f);
@@ -369,9 +372,44 @@ public class Game
 			Describe(promo.transform, text);
 		}
 		RCCCarCamera camera = UnityEngine.Object.FindObjectOfType<RCCCarCamera>();
-		if (ScreenName == "GamePlay" && camera != null) text.Append("  camera distance: " + camera.distance + "\n");
+		if (camera != null && (ScreenName == "GamePlay" || ScreenName == "7" || ScreenName == "SelectLevel"))
+		{
+			string distance = ScreenName == "GamePlay" ? "distance " + camera.distance + ", " : "";
+			string sky = RenderSettings.skybox == null ? "none" : RenderSettings.skybox.name;
+			text.Append("  camera: " + distance + "bloom " + (camera.GetComponent<BloomOptimized>().enabled ? "on" : "off") + ", sky " + sky + "\n");
+		}
+		if (ScreenName == "GamePlay") DescribeTrucks(text);
+		if (ScreenName == "SelectVehicle")
+		{
+			Transform garage = UnityEngine.Object.FindObjectOfType<CarSpwaner>().carsSpwanPoint.transform;
+			var bays = Enumerable.Range(0, garage.childCount).Select(i => garage.GetChild(i).position).ToList();
+			var parked = UnityEngine.Object.FindObjectsOfType<AICarController>().Where(car => bays.Any(bay => Vector3.Distance(bay, car.transform.position) < 1f));
+			text.Append("  garage: " + string.Join(", ", parked.Select(car => Truck(car)).OrderBy(name => name)) + "\n");
+		}
 		text.Append("  buttons: " + string.Join(", ", ButtonsShown()) + "\n");
 		return text.ToString();
+	}
+
+	static string Truck(AICarController car) { return car.name.Replace("(Clone)", ""); }
+
+	static string Speed(AICarController car)
+	{
+		return car.GetComponent<RCCCarControllerV2>().speed.ToString("F1", CultureInfo.InvariantCulture);
+	}
+
+	// The player's truck: its speed, the nitrous flames and lights while they show, the sparks while
+	// they fly; then each rival's speed.
+	static void DescribeTrucks(StringBuilder text)
+	{
+		AICarController player = PlayerCar;
+		if (player == null) return;
+		text.Append("  truck: speed " + Speed(player));
+		if (player.nitrousObjects[0].activeSelf)
+			text.Append(", nitrous flames, lights " + player.lightComponent[0].intensity.ToString("F2", CultureInfo.InvariantCulture));
+		Vector3 sparks = player.sparks.transform.position;
+		if (player.sparks.enableEmission) text.Append(string.Format(CultureInfo.InvariantCulture, ", sparks at ({0:F1}, {1:F1})", sparks.x, sparks.z));
+		var rivals = UnityEngine.Object.FindObjectsOfType<AICarController>().Where(car => car != player).OrderBy(car => car.name);
+		text.Append("\n  rivals: " + string.Join(", ", rivals.Select(car => Truck(car) + " speed " + Speed(car))) + "\n");
 	}
 
 	static string Picture(Image image)

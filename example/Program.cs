@@ -7,7 +7,7 @@ using UnityEngine;
 
 public static class Program
 {
-	const string Help = "commands: screen | press BUTTON [VALUE] | wait SECONDS | drive SECONDS | boost SECONDS | turn | help | quit";
+	const string Help = "commands: screen | press BUTTON [VALUE] | wait SECONDS | drive SECONDS [left|right] | boost SECONDS | turn | help | quit";
 
 	public static int Main(string[] args)
 	{
@@ -41,7 +41,11 @@ public static class Program
 					else Console.WriteLine("now on: " + game.ScreenName);
 					break;
 				case "wait": game.Wait(seconds); Console.WriteLine("now on: " + game.ScreenName); break;
-				case "drive": game.Drive(seconds, false); Console.WriteLine("now on: " + game.ScreenName); break;
+				case "drive":
+					int side = words.Length > 2 ? (words[2] == "left" ? -1 : words[2] == "right" ? 1 : 0) : 0;
+					game.Drive(seconds, false, side);
+					Console.WriteLine("now on: " + game.ScreenName);
+					break;
 				case "boost": game.Drive(seconds, true); Console.WriteLine("now on: " + game.ScreenName); break;
 				case "turn": game.Turn(); break;
 				case "quit": Application.Quit(); break;

@@ -83,6 +83,7 @@ public class RaceTests : Harness
 		Assert.False(rival.GetComponent<Rigidbody>().isKinematic);
 		game.Wait(2.1f);
 		Assert.True(rival.GetComponent<Rigidbody>().isKinematic);
+		Assert.Equal(0f, rival.GetComponent<RCCCarControllerV2>().speed);
 	}
 
 	[Fact]
@@ -170,21 +171,23 @@ public class RaceTests : Harness
 	}
 
 	[Fact]
-	public void Touching_the_fence_throws_sparks_at_the_contact_and_leaving_stops_them()
+	public void Driving_into_the_fence_throws_sparks_at_the_contact_while_pushing_and_leaving_stops_them()
 	{
 		Game game = Race();
 		game.Wait(10.2f);
 		AICarController car = Game.PlayerCar;
-		Transform fence = Named<Collider>("Fence1").transform;
-		car.transform.position = fence.position + new Vector3(0f, -0.5f, 0.2f);
-		game.Wait(0.04f);
+		Collider fence = Named<Collider>("Fence1");
+		float face = fence.transform.position.x - fence.size.x / 2f;
+		game.Drive(2f, false, 1);
 		Assert.True(car.isColliding);
 		Assert.True(car.sparks.enableEmission);
 		Assert.True(car.sparks_hitOnce.gameObject.activeSelf);
-		Assert.InRange(Vector3.Distance(car.sparks.transform.position, fence.position), 0f, 1.5f);
+		Assert.InRange(car.sparks.transform.position.x, face - 0.6f, face + 0.01f);
+		game.Drive(0.2f, false, 1);
+		Assert.True(car.isColliding);
+		Assert.InRange(car.transform.position.x, face - 3f, face - 0.99f);
 
-		car.transform.position = fence.position - new Vector3(0f, 0.5f, 20f);
-		game.Wait(0.04f);
+		game.Drive(1.5f, false);
 		Assert.False(car.isColliding);
 		Assert.False(car.sparks.enableEmission);
 	}

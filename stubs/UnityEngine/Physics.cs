@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's physics: box colliders (trigger or not), rigidbodies moved by their
 // velocity, enter/exit messages for triggers and collisions, and a raycast. Bounds are the boxes' world
-// axis-aligned bounds; bodies pass through each other (no contact forces). The raycast sees the static
-// world (colliders without a Rigidbody), as if the cars sat on the Ignore Raycast layer.
+// axis-aligned bounds; bodies pass through each other, but a body moved into a solid collider of the static
+// world (one without a Rigidbody) is put back against it, so it touches it while it pushes. The raycast sees
+// the static world (colliders without a Rigidbody), as if the cars sat on the Ignore Raycast layer.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -34,7 +35,18 @@ namespace UnityEngine
 	{
 		public Vector3 velocity;
 		public Vector3 angularVelocity;
-		public bool isKinematic;
+		bool kinematic;
+
+		// A kinematic body is not moved by the physics, so it keeps no velocity of its own.
+		public bool isKinematic
+		{
+			get { return kinematic; }
+			set
+			{
+				kinematic = value;
+				if (value) velocity = angularVelocity = Vector3.zero;
+			}
+		}
 	}
 
 	public struct ContactPoint
@@ -113,7 +125,10 @@ namespace UnityEngine
 					if ((ra == null && rb == null) || (ra != null && ra == rb)) continue;
 					bool trigger = a.isTrigger || b.isTrigger;
 					if (!trigger && (ra == null || ra.isKinematic) && (rb == null || rb.isKinematic)) continue;
-					if (Overlap(a, b, out Vector3 point)) touching[(a.id, b.id)] = (a, b, point);
+					if (!Overlap(a, b, out Vector3 point)) continue;
+					touching[(a.id, b.id)] = (a, b, point);
+					if (!trigger && ra == null) PushOut(b, a);
+					else if (!trigger && rb == null) PushOut(a, b);
 				}
 
 			foreach (var pair in touching.Where(p => !contacts.ContainsKey(p.Key)).ToArray())
@@ -132,6 +147,20 @@ namespace UnityEngine
 			Vector3 hi = new Vector3(Mathf.Min(amax.x, bmax.x), Mathf.Min(amax.y, bmax.y), Mathf.Min(amax.z, bmax.z));
 			point = (lo + hi) * 0.5f;
 			return lo.x < hi.x && lo.y < hi.y && lo.z < hi.z;
+		}
+
+		// Moves the body of mover out of the solid wall along the axis on which they overlap least.
+		static void PushOut(Collider mover, Collider wall)
+		{
+			mover.Bounds(out Vector3 amin, out Vector3 amax);
+			wall.Bounds(out Vector3 bmin, out Vector3 bmax);
+			float[] moves = { bmax.x - amin.x, bmin.x - amax.x, bmax.y - amin.y, bmin.y - amax.y, bmax.z - amin.z, bmin.z - amax.z };
+			int least = 0;
+			for (int i = 1; i < moves.Length; i++)
+				if (Mathf.Abs(moves[i]) < Mathf.Abs(moves[least])) least = i;
+			float move = moves[least];
+			Transform body = mover.attachedRigidbody.transform;
+			body.position = body.position + (least < 2 ? new Vector3(move, 0f, 0f) : least < 4 ? new Vector3(0f, move, 0f) : new Vector3(0f, 0f, move));
 		}
 
 		// Exit messages carry the last point of contact.
