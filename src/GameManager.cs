@@ -100,6 +100,16 @@ public class GameManager : Singleton<GameManager
         }
     }
 
+    public void ShowControls()
+    {
+        buttons.gameObject.SetActive(true);
+    }
+
+    public void HideControls()
+    {
+        buttons.gameObject.SetActive(false);
+    }
+
     public void SetGraphics(int id)
     {
         switch (id)

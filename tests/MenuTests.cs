@@ -113,9 +113,12 @@ public class MenuTests : Harness
 		Time.timeScale = 0;
 		game.manager.UpdateState("0");
 		Assert.Equal(1f, Time.timeScale);
+		game.manager.UpdateState("3");
+		Assert.False(game.controls.gameObject.activeSelf);
 		Time.timeScale = 0;
 		game.manager.UpdateState("1");
-		Assert.Equal((1f, "0", "1"), (Time.timeScale, game.manager.previousState, game.manager.currentState));
+		Assert.Equal((1f, "3", "1"), (Time.timeScale, game.manager.previousState, game.manager.currentState));
+		Assert.True(game.controls.gameObject.activeSelf);
 
 		FindTarget finder = new GameObject("Finder").AddComponent<FindTarget>();
 		finder.ChangeTarget(game.screens.transform);
