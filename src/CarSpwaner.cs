@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using UnityEngine;
 
 /// <summary>
@@ -59,8 +60,8 @@ public class CarSpwaner : MonoBehaviour
 		{
 			GameObject obj = points.wayPoints[j];
 			obj.SetActive(false);
-			// Name match uses Contains, so track id 1 also matches names holding 10 or 11.
-			if (obj.name.Contains(((BaseLevel.LevelData)levelData[selectedLevel]).trackId.ToString()))
+			// The name must hold the whole track id, so track id 1 does not match names holding 10 or 11.
+			if (Regex.IsMatch(obj.name, "(?<!\\d)" + ((BaseLevel.LevelData)levelData[selectedLevel]).trackId + "(?!\\d)"))
 			{
 				obj.SetActive(true);
 			}
@@ -72,7 +73,7 @@ public class CarSpwaner : MonoBehaviour
 		{
 			GameObject obj = points.spwanPoints[j];
 			obj.SetActive(false);
-			if (obj.name.Contains(((BaseLevel.LevelData)levelData[selectedLevel]).trackId.ToString()))
+			if (Regex.IsMatch(obj.name, "(?<!\\d)" + ((BaseLevel.LevelData)levelData[selectedLevel]).trackId + "(?!\\d)"))
 			{
 				obj.SetActive(true);
                 spwanPointCurrent = obj;
@@ -167,7 +168,7 @@ public class CarSpwaner : MonoBehaviour
             if (obj.gameObject.name.Contains((i + 1).ToString()))
             {
                 Debug.Log("yes");
-                return spwanPointCurrent.transform.GetChild(i).localRotation;
+                return spwanPointCurrent.transform.GetChild(i).rotation;
             }
         }
         return Quaternion.identity;

@@ -31,9 +31,10 @@ public static class GameData
 
 		if (File.Exists(Application.persistentDataPath + "/FPSModel.bytes"))
 		{
-			dataStream = File.Open(Application.persistentDataPath + "/FPSModel.bytes", FileMode.Open);
-			fpsModel = (FPSModel)converter.Deserialize(dataStream);
-			dataStream.Close();
+			using (dataStream = File.Open(Application.persistentDataPath + "/FPSModel.bytes", FileMode.Open))
+			{
+				fpsModel = (FPSModel)converter.Deserialize(dataStream);
+			}
 		}
 		else
 		{
@@ -105,7 +106,7 @@ public static class GameData
 					{
 						foreach (KeyValuePair<string, object> kvp in statesAndRespectiveAds)
 						{
-							fpsModel.ads.statesAndRespectiveAds.Add(kvp.Key, kvp.Value.ToString());
+							fpsModel.ads.statesAndRespectiveAds[kvp.Key] = kvp.Value.ToString();
 						}
 					}
 				}
@@ -221,7 +222,7 @@ public static class GameData
 					{
 						foreach (KeyValuePair<string, object> kvp in skus)
 						{
-							fpsModel.fpsInApp.skus.Add(kvp.Key, kvp.Value.ToString());
+							fpsModel.fpsInApp.skus[kvp.Key] = kvp.Value.ToString();
 						}
 					}
 				}

@@ -53,7 +53,7 @@ public class GameManager : Singleton<GameManager
 
     public void ResetPromotionAdsTweean()
     {
-        if (showAd = true)
+        if (showAd)
         {
             fpsServer.texture.gameObject.GetComponent<EMOpenCloseMotion>().Open(true);
             showAd = false;

@@ -55,8 +55,8 @@ public class LocalNotification : MonoBehaviour
 
 	public static void setNotification(string package, string title, string content, int seconds, int count)
 	{
-			// toastExample is static, so only the first call in a process reaches the plugin.
-			// Later calls do nothing.
+			// toastExample is static, so the plugin is looked up once a process; every call then
+			// schedules its own reminder.
 			if (toastExample == null)
 			{
 					using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
@@ -70,11 +70,11 @@ public class LocalNotification : MonoBehaviour
 							{
 									toastExample = pluginClass.CallStatic<AndroidJavaObject>("instance");
 									toastExample.Call("setContext", activityContext);
-									// Seconds go in as a long in milliseconds, so 3600 becomes
-									// 3600000L without int overflow.
-									toastExample.Call("Notify", package, title, content, seconds, seconds * 1000L, (count - 1));
 							}
 					}
 			}
+			// Seconds go in as a long in milliseconds, so 3600 becomes
+			// 3600000L without int overflow.
+			toastExample.Call("Notify", package, title, content, seconds, seconds * 1000L, (count - 1));
 	}
 }

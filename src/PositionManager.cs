@@ -96,7 +96,8 @@ public class PositionManager : MonoBehaviour
         if (currentLap > stats.totalLaps - 1)
         {
             carIndex = currentCarToRank[carId];
-            cars[carId].GetComponent<AICarController>().isRaceFinish = true;
+            // FixedUpdate reorders cars, so the finished car is found by its id, not its slot.
+            cars.Find(car => car.GetComponent<AICarController>().carID == carId).GetComponent<AICarController>().isRaceFinish = true;
             // A finished car has its distance reduced by 100 per place behind it, e.g. slot 0 of 4
             // loses 400.
             carRaceData[carIndex].distance = distance - ((cars.Count - carIndex) * 100);

@@ -66,10 +66,10 @@ public class SelectLevel : BaseUI
 	{
 		if (!isRightlocked)
 		{
-			RenderSettings.skybox = skybox[selectedLevel];
 			selectedLevel += 1;
 			if (selectedLevel == levelData.Count)
 				selectedLevel = 0;
+			RenderSettings.skybox = skybox[selectedLevel];
 			ApplyUIChanges("Levels/");
 			ChangeRightArrowGraphic();
 			AudioController.Play("Click");

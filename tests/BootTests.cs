@@ -1,4 +1,5 @@
 using System.IO;
+using System.Net.Http;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -10,7 +11,8 @@ public class BootTests : Harness
 	[Fact]
 	public void Online_boot_saves_the_server_config_and_icon_applies_them_and_shows_the_main_menu()
 	{
-		Game game = Boot(Serve(), 5f);
+		string url = Serve();
+		Game game = Boot(url, 5f);
 
 		Assert.Equal("MainMenu", game.ScreenName);
 		Assert.True(File.Exists(Path.Combine(data, "FPSModel.bytes")));
@@ -21,6 +23,10 @@ public class BootTests : Harness
 		Assert.Equal("UA-00000000-2", game.manager.googleAnalytics.androidTrackingCode);
 		Assert.Equal("UA-00000000-3", game.manager.googleAnalytics.IOSTrackingCode);
 		Assert.NotNull(Object.FindObjectOfType<CarSpwaner>());
+
+		GameData.SaveFPSModel(new HttpClient().GetStringAsync(url).Result.Replace("Unlock all levels", "Unlock every level"));
+		GameData.LoadFPSModel();
+		Assert.Equal("Unlock every level", GameData.fpsModel.fpsInApp.skus["unlock_all"]);
 	}
 
 	[Theory]

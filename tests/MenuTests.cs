@@ -78,11 +78,11 @@ public class MenuTests : Harness
 		game.Press("play");
 		Assert.Equal("arrow", select.rightArrowLevelSelection.sprite.name);
 		game.Press("next");
-		Assert.Same(select.skybox[0], RenderSettings.skybox);
+		Assert.Same(select.skybox[1], RenderSettings.skybox);
 		game.Press("next");
 		game.Press("next");
 		Assert.Equal(2, select.selectedLevel);
-		Assert.Same(select.skybox[1], RenderSettings.skybox);
+		Assert.Same(select.skybox[2], RenderSettings.skybox);
 		Assert.Equal("Level3", select.levelScreenPlaceholder.sprite.name);
 
 		game.Press("select");

@@ -17,13 +17,28 @@ public class RaceTests : Harness
 	[Fact]
 	public void Race_spawns_the_level_on_its_track_counts_down_and_releases_the_cars()
 	{
-		Game game = Race();
+		Game game = Boot();
+		// A track 11 beside track 1, and track 1's grid turned with its slots left where they stand.
+		SpwanPoints points = Object.FindObjectOfType<SpwanPoints>();
+		GameObject path11 = new GameObject("Track11Path");
+		path11.AddComponent<RCCAIWaypointsContainer>();
+		points.wayPoints = points.wayPoints.Append(path11).ToArray();
+		points.spwanPoints = points.spwanPoints.Append(new GameObject("Track11Grid")).ToArray();
+		Transform grid = points.spwanPoints[0].transform;
+		Transform[] slots = Enumerable.Range(0, grid.childCount).Select(grid.GetChild).ToArray();
+		foreach (Transform slot in slots) slot.SetParent(null);
+		grid.rotation = Quaternion.LookRotation(Vector3.right, Vector3.up);
+		foreach (Transform slot in slots) slot.SetParent(grid);
+		game.Press("play");
+		game.Press("select");
+		game.Press("race");
 		Assert.Equal("GamePlay", game.ScreenName);
 		Assert.Equal("Track1Path", Object.FindObjectsOfType<RCCAIWaypointsContainer>().Single().name);
-		Assert.Equal(new[] { true, false, false, false }, Object.FindObjectOfType<SpwanPoints>().spwanPoints.Select(p => p.activeSelf));
+		Assert.Equal(new[] { true, false, false, false, false }, points.spwanPoints.Select(p => p.activeSelf));
 		AICarController[] cars = Object.FindObjectsOfType<AICarController>();
 		Assert.Equal(4, cars.Length);
 		Assert.All(cars, car => Assert.InRange(car.transform.position.z, 3f, 15f));
+		Assert.All(cars, car => Assert.InRange(Vector3.Dot(car.transform.forward, slots[car.carID].forward), 0.99f, 1.01f));
 
 		foreach (string count in new[] { "Ready!", "3", "2", "1", "GO!" })
 		{
@@ -112,11 +127,13 @@ public class RaceTests : Harness
 		Game game = Race();
 		game.Wait(1f);
 		PositionManager positions = game.gamePlay.GetComponent<PositionManager>();
+		(positions.cars[2], positions.cars[3]) = (positions.cars[3], positions.cars[2]);
 		positions.SetCarRaceProgress(0, 1, 5, 3f, "Player");
 		positions.SetCarRaceProgress(1, 1, 5, 1f, "Car2");
 		positions.SetCarRaceProgress(2, 1, 6, 9f, "Car3");
 		positions.SetCarRaceProgress(3, 2, 1, 0f, "Car4");
 		Assert.Equal(new[] { 3, 2, 1, 0 }, positions.carRaceData.Select(c => c.carId));
+		Assert.Equal(new[] { 3 }, positions.cars.Select(car => car.GetComponent<AICarController>()).Where(car => car.isRaceFinish).Select(car => car.carID));
 
 		string[] places = { "1st", "2nd", "3rd", "4th", "5th", "6th", "7th", "8th" };
 		for (int i = 0; i < places.Length; i++)
