@@ -24,7 +24,7 @@ public class BootTests : Harness
 		Assert.Equal("UA-00000000-3", game.manager.googleAnalytics.IOSTrackingCode);
 		Assert.NotNull(Object.FindObjectOfType<CarSpwaner>());
 
-		GameData.SaveFPSModel(new HttpClient().GetStringAsync(url).Result.Replace("Unlock all levels", "Unlock every level"));
+		GameData.SaveFPSModel(new StreamReader(new HttpClient().Send(new HttpRequestMessage(HttpMethod.Get, url)).Content.ReadAsStream()).ReadToEnd().Replace("Unlock all levels", "Unlock every level"));
 		GameData.LoadFPSModel();
 		Assert.Equal("Unlock every level", GameData.fpsModel.fpsInApp.skus["unlock_all"]);
 	}
