@@ -163,7 +163,7 @@ public class AICarController : MonoBehaviour
 					{
 						// Race time counts from stats.startTime, the moment the cars were released.
 						stats.timeTaken = Time.timeSinceLevelLoad - stats.startTime;
-						stats.gameState = 3;
+						stats.gameState = (int)GameManager.GameStates.Finished;
 						Singleton<GameManager>.Instance.screenView.Transition("LevelCompleted");
 						lap++;
 						StopCars();
