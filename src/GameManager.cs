@@ -5,8 +5,7 @@ using DarkArtsStudios.Utilities;
 using UnityEngine.Advertisements;
 using UnityEngine.SceneManagement;
 
-public class GameManager : Singleton<GameManager
->
+public class GameManager : Singleton<GameManager>
 {
     public string previousState;
     public string currentState;
