@@ -174,7 +174,6 @@ public class AICarController : MonoBehaviour
 				{
 					// Removing the AI driver lets the finished rival coast instead of steering on.
 					RCCAICarController aiController = gameObject.GetComponent<RCCAICarController>();
-					RCCCarControllerV2 carController = gameObject.GetComponent<RCCCarControllerV2>();
 					if (aiController != null)
 					{
 						Destroy(aiController);
@@ -311,14 +310,13 @@ public class AICarController : MonoBehaviour
 		RCCCarControllerV2 rcc = GetComponent<RCCCarControllerV2>();
 		rcc.rigid.velocity = Vector3.zero;
 		rcc.rigid.angularVelocity = Vector3.zero;
-		Vector3 position = pos;
 		RaycastHit hit;
 		// Casts down from 300 units above to set the car 1 unit over the ground under the point.
-		if (Physics.Raycast(position + Vector3.up * 300, -Vector3.up, out hit))
+		if (Physics.Raycast(pos + Vector3.up * 300, -Vector3.up, out hit))
 		{
-			position.y = hit.point.y + 1;
+			pos.y = hit.point.y + 1;
 		}
-		transform.position = position;
+		transform.position = pos;
 
 	}
 
@@ -335,10 +333,8 @@ public class AICarController : MonoBehaviour
 		{
 			position.y = hit.point.y + 1;
 		}
-		transform.LookAt(pathNodeArray.GetChild(GetNextWayPoints()));
 		// The car faces the next node so it resumes in the racing direction.
-		Quaternion target = transform.rotation;
-		transform.rotation = target;
+		transform.LookAt(pathNodeArray.GetChild(GetNextWayPoints()));
 		transform.position = position;
 
 		// The camera is snapped to the car so it does not sweep across the track after the jump.

@@ -152,7 +152,7 @@ public class CarSpwaner : MonoBehaviour
         for (int i = 0; i < spwanPointCurrent.transform.childCount; i++)
         {
 
-            if (obj.gameObject.name.Contains((i + 1).ToString()))
+            if (obj.name.Contains((i + 1).ToString()))
             {
                 Debug.Log("yes");
                 return spwanPointCurrent.transform.GetChild(i).position;
@@ -165,7 +165,7 @@ public class CarSpwaner : MonoBehaviour
     {
         for (int i = 0; i < spwanPointCurrent.transform.childCount; i++)
         {
-            if (obj.gameObject.name.Contains((i + 1).ToString()))
+            if (obj.name.Contains((i + 1).ToString()))
             {
                 Debug.Log("yes");
                 return spwanPointCurrent.transform.GetChild(i).rotation;

@@ -40,9 +40,7 @@ public static class GameData
 		{
 			//If file does not exist, we use the FPS Model in the Resources folder
 			TextAsset receivedFile = Resources.Load("ServerConfigurations/FPSModel") as TextAsset;
-			System.IO.Stream s = new MemoryStream(receivedFile.bytes);
-			object obj = converter.Deserialize(s);
-			fpsModel = obj as FPSModel;
+			fpsModel = converter.Deserialize(new MemoryStream(receivedFile.bytes)) as FPSModel;
 		}
 		Debug.Log(fpsModel.ads.enabled);
 		foreach (var item in fpsModel.ads.statesAndRespectiveAds)

@@ -72,7 +72,7 @@ public class GameManager : Singleton<GameManager>
     public void UpdateState(string g)
     {
         previousState = currentState;
-        currentState = g.ToString();
+        currentState = g;
 
         switch (currentState)
         {

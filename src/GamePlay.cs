@@ -324,17 +324,14 @@ public class GamePlay : BaseUI
 			{
 				if (car.gameObject.GetComponent<RCCAICarController>() == null)
 				{
-					RCCAICarController controller = car.gameObject.AddComponent<RCCAICarController>();
-					if (controller != null)
-					{
-					}
+					car.gameObject.AddComponent<RCCAICarController>();
 				}
 
 				car.canControl = false;
 				car.runEngineAtAwake = true;
 				car.engineRunning = true;
 			}
-			car.gameObject.GetComponent<RCCCarControllerV2>().ConfigureUI(controlsCanvas);
+			car.ConfigureUI(controlsCanvas);
 			car.KillOrStartEngine();
 			car.canControl = true;
 		}

@@ -54,8 +54,7 @@ public class InitFPSServer : MonoBehaviour
 			else
 			{
 				Debug.Log(www.texture.name);
-				Texture2D texture = www.texture;
-				byte[] bytes = texture.EncodeToPNG();
+				byte[] bytes = www.texture.EncodeToPNG();
 				var file = File.Open(Application.persistentDataPath + "/icon.png", FileMode.Create);
 				var binary = new BinaryWriter(file);
 				binary.Write(bytes);

@@ -78,7 +78,6 @@ public class PositionManager : MonoBehaviour
         // currentCarToRank maps a car id to its current slot in carRaceData, which is re-sorted on
         // every update.
         int carIndex = currentCarToRank[carId];
-        int tmp = carRaceData[carIndex].alreadyRecordTimeLap;
         carRaceData[carIndex].distance = distance;
         carRaceData[carIndex].tag = carTag;
         carRaceData[carIndex].currentLap = currentLap;
