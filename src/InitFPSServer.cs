@@ -96,7 +96,7 @@ public class InitFPSServer : MonoBehaviour
         return tex;
     }
 
-    void StreamLargeFileTest()
+    void RequestConfigurations()
 	{
 		this.request = new HTTPRequest(new Uri(url), (req, resp) =>
 		{
@@ -183,7 +183,7 @@ public class InitFPSServer : MonoBehaviour
 	{
 		MainThreadDispatcher.Init();
 		Invoke("Timeout", timeout);
-		StreamLargeFileTest ();
+		RequestConfigurations ();
 	}
 
 	void Timeout()
