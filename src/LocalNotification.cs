@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class LocalNotification : MonoBehaviour
 {
-	static AndroidJavaObject toastExample;
+	static AndroidJavaObject notificationBridge;
 	static AndroidJavaObject activityContext;
 
 	public string Title = "Hey!";
@@ -55,9 +55,9 @@ public class LocalNotification : MonoBehaviour
 
 	public static void setNotification(string package, string title, string content, int seconds, int count)
 	{
-			// toastExample is static, so the plugin is looked up once a process; every call then
+			// notificationBridge is static, so the plugin is looked up once a process; every call then
 			// schedules its own reminder.
-			if (toastExample == null)
+			if (notificationBridge == null)
 			{
 					using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
 					{
@@ -68,13 +68,13 @@ public class LocalNotification : MonoBehaviour
 					{
 							if (pluginClass != null)
 							{
-									toastExample = pluginClass.CallStatic<AndroidJavaObject>("instance");
-									toastExample.Call("setContext", activityContext);
+									notificationBridge = pluginClass.CallStatic<AndroidJavaObject>("instance");
+									notificationBridge.Call("setContext", activityContext);
 							}
 					}
 			}
 			// Seconds go in as a long in milliseconds, so 3600 becomes
 			// 3600000L without int overflow.
-			toastExample.Call("Notify", package, title, content, seconds, seconds * 1000L, (count - 1));
+			notificationBridge.Call("Notify", package, title, content, seconds, seconds * 1000L, (count - 1));
 	}
 }

@@ -41,7 +41,7 @@ public abstract class Harness : IDisposable
 	{
 		Communicator.instance = null;
 		GameData.fpsModel = new FPSModel();
-		typeof(LocalNotification).GetField("toastExample", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+		typeof(LocalNotification).GetField("notificationBridge", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
 		EngineHost.Reset(data);
 		return Game.Boot(url, timeout);
 	}
