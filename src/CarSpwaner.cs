@@ -92,17 +92,17 @@ public class CarSpwaner : MonoBehaviour
             // match it goes to the origin.
             Vector3 respawnPos = UpdateCarPositions(spwanPointCurrent, obj);
             Quaternion rotation = CarRotation(spwanPointCurrent, obj);
-            GameObject gameObject = Instantiate(obj, respawnPos, rotation) as GameObject;
-            cars.Add(gameObject);
+            GameObject car = Instantiate(obj, respawnPos, rotation) as GameObject;
+            cars.Add(car);
             RaycastHit hit;
             // Drops the car to half a unit above the ground below its spawn point.
-            if (Physics.Raycast(gameObject.transform.position + Vector3.up * 300, -Vector3.up, out hit))
+            if (Physics.Raycast(car.transform.position + Vector3.up * 300, -Vector3.up, out hit))
             {
                 respawnPos.y = hit.point.y + .5f;
-                gameObject.transform.position = respawnPos;
+                car.transform.position = respawnPos;
             }
             // Every spawned body is made kinematic after 2 seconds, holding the cars still.
-            StartCoroutine(ExecuteAfterTime(2f, gameObject.GetComponent<Rigidbody>()));
+            StartCoroutine(ExecuteAfterTime(2f, car.GetComponent<Rigidbody>()));
         }
         carChange.UpdateControl(cars);
         positionManager.InitPositionManager(cars);
@@ -130,9 +130,9 @@ public class CarSpwaner : MonoBehaviour
             GameObject obj = prefabs[j];
             Vector3 respawnPos = carsSpwanPoint.transform.GetChild(j).position;
             Quaternion rotation = carsSpwanPoint.transform.GetChild(j).rotation;
-            GameObject gameObject = Instantiate(obj, respawnPos, rotation) as GameObject;
-            cars.Add(gameObject);
-            StartCoroutine(ExecuteAfterTime(2f, gameObject.GetComponent<Rigidbody>()));
+            GameObject car = Instantiate(obj, respawnPos, rotation) as GameObject;
+            cars.Add(car);
+            StartCoroutine(ExecuteAfterTime(2f, car.GetComponent<Rigidbody>()));
         }
         carChange.UpdateControl(cars);
         positionManager.InitPositionManager(cars);

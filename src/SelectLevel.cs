@@ -98,9 +98,9 @@ public class SelectLevel : BaseUI
 	/// </summary>
 	public void ApplyUIChanges(string resourcePath)
 	{
-		Texture2D levelText = Resources.Load<Texture2D>(resourcePath+ (levelData[selectedLevel] as BaseLevel.LevelData).levelImageId);
-		Debug.Log(levelText.name);
-		levelScreenPlaceholder.sprite = Sprite.Create(levelText, new Rect(0, 0, levelText.width, levelText.height), new Vector2(0.5f, 0.5f));
+		Texture2D levelTexture = Resources.Load<Texture2D>(resourcePath+ (levelData[selectedLevel] as BaseLevel.LevelData).levelImageId);
+		Debug.Log(levelTexture.name);
+		levelScreenPlaceholder.sprite = Sprite.Create(levelTexture, new Rect(0, 0, levelTexture.width, levelTexture.height), new Vector2(0.5f, 0.5f));
 		levelTextPlaceholder.text = (levelData[selectedLevel] as BaseLevel.LevelData).levelInfo;
 	}
 
