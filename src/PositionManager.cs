@@ -19,11 +19,11 @@ public class PositionManager : MonoBehaviour
 
     public Transform pathNodeArray;
     public RCCAIWaypointsContainer path;
-    Vector3 first;
-    Vector3 second;
-    Vector3 third;
-    Vector3 fourth;
-    Vector3 proj3;
+    Vector3 segment;
+    Vector3 fromBack;
+    Vector3 fromCurrent;
+    Vector3 reverseSegment;
+    Vector3 backSegment;
     public bool isInitialized;
 
     void Start () {
@@ -103,17 +103,17 @@ public class PositionManager : MonoBehaviour
         }
     }
 
-    void CaluCarSqrDistance(AICarController car)
+    void CalculateCarDistance(AICarController car)
     {
         int current = car.currentWaypoint;
         int back = car.GetBackWayPoints();
-        first = waypoints[current] - waypoints[back];
-        second = (car.transform.position - waypoints[back]);
-        third = car.transform.position - waypoints[current];
-        fourth = -first;
+        segment = waypoints[current] - waypoints[back];
+        fromBack = (car.transform.position - waypoints[back]);
+        fromCurrent = car.transform.position - waypoints[current];
+        reverseSegment = -segment;
         // If the car is not between the back and current nodes, the segment one node further back
         // is used, wrapping below 0.
-        if (Vector3.Dot(first, second) <= 0 || Vector3.Dot(third, fourth) <= 0)
+        if (Vector3.Dot(segment, fromBack) <= 0 || Vector3.Dot(fromCurrent, reverseSegment) <= 0)
         {
             if (back <= 0)
             {
@@ -122,10 +122,10 @@ public class PositionManager : MonoBehaviour
             back--;
         }
         int now = back + 1 > waypoints.Count - 1 ? 0 : back + 1;
-        proj3 = waypoints[back] - waypoints[now];
+        backSegment = waypoints[back] - waypoints[now];
         // Signed distance of the car along the segment from the node ahead, projected on the
         // segment direction.
-        float sqrDistance = Vector3.Dot(proj3, (car.transform.position - waypoints[now])) / proj3.magnitude;
+        float distanceAlongSegment = Vector3.Dot(backSegment, (car.transform.position - waypoints[now])) / backSegment.magnitude;
         if (!car.isRaceFinish)
         {
             // Node 0 is reported as waypoints.Count so finishing a lap still counts as further
@@ -134,7 +134,7 @@ public class PositionManager : MonoBehaviour
             {
                 now = waypoints.Count;
             }
-            SetCarRaceProgress(car.carID, car.lap, now, sqrDistance, car.tag);
+            SetCarRaceProgress(car.carID, car.lap, now, distanceAlongSegment, car.tag);
         }
         SendMessage("SetPosition", (currentCarToRank[0] + 1).ToString() + "/" + cars.Count);
     }
